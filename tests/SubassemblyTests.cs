@@ -25,7 +25,7 @@ namespace Corridor_Rheintal.Tests
         [Fact]
         public void ProxyIsCompiledAgainOnlyWhenTheTemplateIsNewer()
         {
-            Run(out _);
+            string output = Run(out _);
             DateTime dllTime = File.GetLastWriteTime(DllFile);
 
             File.SetLastWriteTime(TemplateFile, dllTime.AddMinutes(-1));
@@ -35,6 +35,16 @@ namespace Corridor_Rheintal.Tests
             File.SetLastWriteTime(TemplateFile, dllTime.AddSeconds(1));
             Run(out _);
             Assert.NotEqual(dllTime, File.GetLastWriteTime(DllFile));
+
+            File.Move(TemplateFile, TemplateFile + ".away");
+            try
+            {
+                Assert.Equal(output, Run(out _));
+            }
+            finally
+            {
+                File.Move(TemplateFile + ".away", TemplateFile);
+            }
         }
 
         [Fact]

@@ -36,10 +36,6 @@ namespace Subassembly
                 if (dllTime < templateTime)
                     needToCompile = true;
             }
-            else
-            {
-                return;
-            }
 
             if (needToCompile)
             {
