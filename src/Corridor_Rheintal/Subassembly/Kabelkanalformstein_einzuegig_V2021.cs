@@ -45,10 +45,7 @@ namespace Subassembly
                 sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", "38e861fb0a7e4cb585995152f6ce337b");
                 sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.0.1361.0");
 
-                string winform = "System.Windows.Forms.dll";
-                string csharp = "Microsoft.CSharp.dll";
-                string corlib = "System.dll";
-                string[] assembliesReferenced = new[] { winform, csharp, corlib };
+                string[] assembliesReferenced = new[] { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll" };
                 if (File.Exists(dllFile))
                     File.Delete(dllFile);
 
